@@ -137,6 +137,73 @@ namespace ZallaNia.Data
                 ClosedAt TEXT NULL,
                 Notes TEXT NULL
             );",
+            @"CREATE TABLE IF NOT EXISTS orders (
+                order_id INTEGER PRIMARY KEY AUTOINCREMENT,
+                order_number TEXT NOT NULL DEFAULT '',
+                order_type INTEGER NOT NULL,
+                order_status INTEGER NOT NULL,
+                restaurant_table_id INTEGER NULL,
+                customer_name TEXT NOT NULL DEFAULT '',
+                order_note TEXT NOT NULL DEFAULT '',
+                subtotal REAL NOT NULL DEFAULT 0,
+                tax_amount REAL NOT NULL DEFAULT 0,
+                total REAL NOT NULL DEFAULT 0,
+                created_utc TEXT NOT NULL DEFAULT '',
+                updated_utc TEXT NOT NULL DEFAULT '',
+                closed_utc TEXT NULL,
+                opened_utc TEXT NOT NULL DEFAULT CURRENT_TIMESTAMP
+            );",
+            @"CREATE TABLE IF NOT EXISTS order_items (
+                order_item_id INTEGER PRIMARY KEY AUTOINCREMENT,
+                order_id INTEGER NOT NULL,
+                menu_item_id INTEGER NOT NULL,
+                menu_item_name_snapshot TEXT NOT NULL DEFAULT '',
+                base_price_snapshot REAL NOT NULL DEFAULT 0,
+                quantity INTEGER NOT NULL DEFAULT 1,
+                is_taxable INTEGER NOT NULL DEFAULT 1,
+                note TEXT NOT NULL DEFAULT '',
+                sort_order INTEGER NOT NULL DEFAULT 0,
+                line_subtotal REAL NOT NULL DEFAULT 0,
+                line_tax REAL NOT NULL DEFAULT 0,
+                line_total REAL NOT NULL DEFAULT 0
+            );",
+            @"CREATE TABLE IF NOT EXISTS order_item_modifiers (
+                menu_item_modifier_id INTEGER PRIMARY KEY AUTOINCREMENT,
+                order_item_id INTEGER NOT NULL,
+                modifier_item_id INTEGER NOT NULL,
+                modifier_name_snapshot TEXT NOT NULL DEFAULT '',
+                price_adjustment_snapshot REAL NOT NULL DEFAULT 0,
+                sort_order INTEGER NOT NULL DEFAULT 0
+            );",
+            @"CREATE TABLE IF NOT EXISTS payments (
+                payment_id INTEGER PRIMARY KEY AUTOINCREMENT,
+                order_id INTEGER NOT NULL,
+                payment_type INTEGER NOT NULL,
+                amount REAL NOT NULL DEFAULT 0,
+                reference TEXT NOT NULL DEFAULT '',
+                paid_utc TEXT NOT NULL DEFAULT ''
+            );",
+            @"CREATE TABLE IF NOT EXISTS AppSettings (
+                SettingKey TEXT PRIMARY KEY,
+                SettingValue TEXT NOT NULL DEFAULT ''
+            );",
+            // SaveLicenseInfo and SaveTrialInfo only update row Id 1, so that row is created here.
+            @"CREATE TABLE IF NOT EXISTS LicenseInfo (
+                Id INTEGER PRIMARY KEY AUTOINCREMENT,
+                InstalledLicenseKey TEXT NOT NULL DEFAULT '',
+                CustomerName TEXT NOT NULL DEFAULT '',
+                LicenseType TEXT NOT NULL DEFAULT '',
+                ActivatedUtc TEXT NOT NULL DEFAULT ''
+            );",
+            @"INSERT OR IGNORE INTO LicenseInfo (Id) VALUES (1);",
+            @"CREATE TABLE IF NOT EXISTS TrialInfo (
+                Id INTEGER PRIMARY KEY AUTOINCREMENT,
+                FirstRunUtc TEXT NOT NULL DEFAULT '',
+                DailyCounterDateUtc TEXT NOT NULL DEFAULT '',
+                DailyCompletedOrderCount INTEGER NOT NULL DEFAULT 0,
+                LastShownUtc TEXT NOT NULL DEFAULT ''
+            );",
+            @"INSERT OR IGNORE INTO TrialInfo (Id) VALUES (1);",
             @"CREATE INDEX IF NOT EXISTS IX_Order_Line_OrderId ON Order_Line (OrderId);",
             @"CREATE INDEX IF NOT EXISTS IX_Order_Line_Modifier_OrderLineId ON Order_Line_Modifier (OrderLineId);",
             @"CREATE INDEX IF NOT EXISTS IX_Payment_OrderId ON Payment (OrderId);"

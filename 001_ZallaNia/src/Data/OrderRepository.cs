@@ -16,7 +16,7 @@ namespace ZallaNia.Data
         }
 
         /// <summary>
-        /// Returns orders whose status is Open or InProgress, most recently opened first.
+        /// Returns orders whose status is Open or Held, most recently opened first.
         /// </summary>
         public List<Order> GetActiveOrders()
         {
@@ -26,7 +26,7 @@ namespace ZallaNia.Data
             {
                 cmd.CommandText = "SELECT order_id, order_number, order_type, order_status, restaurant_table_id, customer_name, order_note, subtotal, tax_amount, total, created_utc, updated_utc, closed_utc FROM orders WHERE order_status IN (@openStatus, @closedStatus) ORDER BY opened_utc DESC;";
                 cmd.Parameters.AddWithValue("@openStatus", (int)OrderStatus.Open);
-                cmd.Parameters.AddWithValue("@closedStatus", (int)OrderStatus.InProgress);
+                cmd.Parameters.AddWithValue("@closedStatus", (int)OrderStatus.Held);
 
                 using (var reader = cmd.ExecuteReader())
                 {
@@ -309,8 +309,8 @@ namespace ZallaNia.Data
             cmd.Parameters.AddWithValue("@orderStatus", (int)order.OrderStatus);
             // A missing table id is stored as NULL, and Map reads it back as null.
             cmd.Parameters.AddWithValue("@tableId", (object)order.RestaurantTableId ?? DBNull.Value);
-            // Null text is stored as an empty string, so these columns are always filled for the
-            // GetString reads in Map.
+            // Null text is stored as an empty string, so these two columns are always filled for
+            // the GetString reads in Map; closed_utc below is the one text column that may be NULL.
             cmd.Parameters.AddWithValue("@customerName", order.CustomerName ?? string.Empty);
             cmd.Parameters.AddWithValue("@orderNote", order.OrderNote ?? string.Empty);
             cmd.Parameters.AddWithValue("@subtotal", order.Subtotal);
@@ -342,7 +342,7 @@ namespace ZallaNia.Data
                 Total = reader.GetDecimal(9),
                 CreatedUtc = reader.GetString(10),
                 UpdatedUtc = reader.GetString(11),
-                ClosedUtc = reader.GetString(12)
+                ClosedUtc = reader.IsDBNull(12) ? string.Empty : reader.GetString(12)
             };
         }
     }

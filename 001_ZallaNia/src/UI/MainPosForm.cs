@@ -484,7 +484,7 @@ namespace ZallaNia.UI
 
         private void StartCounterOrder()
         {
-            var customerName = Interaction.InputBox(Strings.CounterOrderTitle, Strings.CounterOrderPrompt, Strings.CounterOrderDefaultName);
+            var customerName = InputDialog.Prompt(Strings.CounterOrderPrompt, Strings.CounterOrderTitle, Strings.CounterOrderDefaultName);
             _currentOrder = _context.OrderService.StartCounterOrder(customerName);
             RefreshOrderScreen();
         }
@@ -561,9 +561,9 @@ namespace ZallaNia.UI
             int rowIndex = _orderGrid.CurrentRow.Index;
             // The existing note is offered as the default text. The returned string is passed on
             // unchanged, including an empty one.
-            string updatedNote = Interaction.InputBox(
-                Strings.NoteDialogTitle,
+            string updatedNote = InputDialog.Prompt(
                 Strings.NoteDialogPrompt,
+                Strings.NoteDialogTitle,
                 _currentOrder.Items[rowIndex].Item.Note);
 
             _context.OrderService.UpdateNote(_currentOrder, rowIndex, updatedNote);

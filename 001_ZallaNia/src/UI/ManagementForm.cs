@@ -319,11 +319,10 @@ namespace ZallaNia.UI
             // A new item's id is not read back from the save, so the newest item is taken as the
             // one with the highest id; this assumes ids only grow and nothing else was added in
             // between.
+            // The grids are not refreshed before the links are saved, since a refresh clears the
+            // modifier group checks that CheckedItems is read from below.
             if (menuItem.MenuItemId <= 0)
             {
-                // The refresh also rebuilds the modifier group list and clears its checks before
-                // CheckedItems is read below, so a new item's chosen links are lost.
-                RefreshData();
                 menuItem = _catalogService.GetAllMenuItems().OrderByDescending((MenuItem x) => x.MenuItemId).First();
             }
             // The links are written after the item itself, because a new item has no id until it

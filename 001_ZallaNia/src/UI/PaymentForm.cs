@@ -168,7 +168,7 @@ public sealed class PaymentForm : Form
         PaymentRequest = new PaymentRequest
         {
             Amount = PaymentRequest.Amount,
-            PaymentType = _cashRadio.Checked ? PaymentType.Cash : PaymentType.Card,
+            PaymentType = _cashRadio.Checked ? PaymentType.Cash : PaymentType.CardPaidExternally,
             Reference = _referenceTextBox.Text.Trim(),
             PrintReceipt = _printReceiptCheckBox.Checked,
             PrintKitchenTicket = _printKitchenCheckBox.Checked,

@@ -54,10 +54,10 @@ public sealed class ReportsForm : Form
         // so changing the text changes which report gets requested.
         _reportTypeComboBox.Items.AddRange(new object[]
         {
-            "Sales Report",
-            "Orders Report",
-            "Price Statistics",
-            "Payments Report",
+            "Daily Sales",
+            "Item Sales",
+            "Payments",
+            "Tax",
             "Zet Report",
         });
         _reportTypeComboBox.SelectedIndex = 0;

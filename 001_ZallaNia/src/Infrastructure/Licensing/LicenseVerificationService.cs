@@ -2,6 +2,7 @@ using System;
 using ZallaNia.Licensing.Models;
 using ZallaNia.Licensing.Services;
 using ZallaNia.Models;
+using ZallaNia.Services;
 
 namespace ZallaNia.Infrastructure.Licensing
 {
@@ -54,7 +55,7 @@ namespace ZallaNia.Infrastructure.Licensing
             }
 
             // The version must match exactly, so keys for another version fail here.
-            if (!string.Equals(payload.ProductVersion, OpmVersion.ProductVersionText, StringComparison.Ordinal))
+            if (!string.Equals(payload.ProductVersion, ProductMetadata.ProductVersion, StringComparison.Ordinal))
             {
                 return Fail("License version mismatch.");
             }

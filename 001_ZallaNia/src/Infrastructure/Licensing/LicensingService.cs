@@ -1,6 +1,7 @@
 using ZallaNia.Data;
 using ZallaNia.Licensing.Services;
 using ZallaNia.Models;
+using ZallaNia.Services;
 
 namespace ZallaNia.Infrastructure.Licensing
 {
@@ -42,7 +43,7 @@ namespace ZallaNia.Infrastructure.Licensing
                 IsLicensed = validation.IsValid,
                 StatusMessage = validation.IsValid ? "Licensed" : trial.StatusMessage,
                 InstalledLicenseKey = info.InstalledLicenseKey,
-                ProductVersion = OpmVersion.ProductVersionText,
+                ProductVersion = ProductMetadata.ProductVersion,
                 MachineIdentity = machine,
                 TrialStatus = trial,
                 ValidationResult = validation,
