@@ -80,25 +80,37 @@ namespace ZallaNia.Tests
         }
 
         [Fact]
-        public void Management_saves_a_new_menu_item_with_the_modifier_groups_ticked_for_it()
+        public void Management_keeps_the_shown_items_links_and_saves_a_new_item_with_the_groups_ticked_for_it()
         {
             using var app = new TestApp();
-            using var form = new ManagementForm(app.Context.CatalogService);
+            var catalog = app.Context.CatalogService;
+            using var form = new ManagementForm(catalog);
             form.Show();
             var tabs = All(form).OfType<TabControl>().Single();
-            tabs.SelectedIndex = 1;
-            var page = tabs.TabPages[1];
-            var buttons = All(page).OfType<Button>().Where(x => x.Parent is FlowLayoutPanel).ToList();
+            Button[] Buttons(int tab)
+            {
+                tabs.SelectedIndex = tab;
+                return All(tabs.TabPages[tab]).OfType<Button>().Where(x => x.Parent is FlowLayoutPanel).ToArray();
+            }
 
-            buttons[1].PerformClick();
+            // A save on another tab refreshes every list; the menu item shown (Nachos) saved
+            // as it is then keeps its links.
+            var menuButtons = Buttons(1);
+            Buttons(0)[0].PerformClick();
+            Buttons(1);
+            menuButtons[0].PerformClick();
+            Assert.Equal(new[] { "Cooking" }, catalog.GetMenuItemDetail(1).ModifierGroups.Select(x => x.Group.Name));
+
+            menuButtons[1].PerformClick();
+            var page = tabs.TabPages[1];
             All(page).OfType<TextBox>().First(x => x.Parent is TableLayoutPanel).Text = "Fish Tacos";
             All(page).OfType<NumericUpDown>().First().Value = 12.5m;
-            All(page).OfType<CheckedListBox>().Single().SetItemChecked(2, true);
-            buttons[0].PerformClick();
+            All(page).OfType<CheckedListBox>().Single().SetItemChecked(1, true);
+            menuButtons[0].PerformClick();
 
-            var tacos = app.Context.CatalogService.GetAllMenuItems().Single(x => x.Name == "Fish Tacos");
+            var tacos = catalog.GetAllMenuItems().Single(x => x.Name == "Fish Tacos");
             Assert.Equal(12.5m, tacos.BasePrice);
-            Assert.Equal(new[] { "Cooking" }, app.Context.CatalogService.GetMenuItemDetail(tacos.MenuItemId).ModifierGroups.Select(x => x.Group.Name));
+            Assert.Equal(new[] { "Toppings" }, catalog.GetMenuItemDetail(tacos.MenuItemId).ModifierGroups.Select(x => x.Group.Name));
         }
 
         [Fact]

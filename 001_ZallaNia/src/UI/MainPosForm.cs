@@ -203,6 +203,8 @@ namespace ZallaNia.UI
                 AutoScroll = true
             };
             tablePanel.Controls.Add(_tablePanel);
+            // Brought to the front so it docks after the top label and fills the space below it.
+            _tablePanel.BringToFront();
 
             var heldPanel = UiStyle.CreatePanel();
             heldPanel.Dock = DockStyle.Fill;
@@ -221,6 +223,7 @@ namespace ZallaNia.UI
             };
             _heldOrdersList.DoubleClick += OnHeldOrderDoubleClick;
             heldPanel.Controls.Add(_heldOrdersList);
+            _heldOrdersList.BringToFront();
 
             layout.Controls.Add(tablePanel, 0, 0);
             layout.Controls.Add(heldPanel, 0, 1);
@@ -480,6 +483,7 @@ namespace ZallaNia.UI
         {
             _currentOrder = _context.OrderService.StartOrResumeTableOrder(tableId);
             RefreshOrderScreen();
+            RefreshTablesPanel();
         }
 
         private void StartCounterOrder()
@@ -534,6 +538,7 @@ namespace ZallaNia.UI
             // from what was stored, not from the local copy.
             _currentOrder = _context.OrderService.GetOrder(_currentOrder.Order.OrderId);
             RefreshOrderScreen();
+            RefreshTablesPanel();
         }
 
         private void UpdateSelectedLineQuantity(int delta)
@@ -551,6 +556,7 @@ namespace ZallaNia.UI
             _context.OrderService.UpdateQuantity(_currentOrder, rowIndex, currentQty + delta);
             _currentOrder = _context.OrderService.GetOrder(_currentOrder.Order.OrderId);
             RefreshOrderScreen();
+            RefreshTablesPanel();
         }
 
         private void EditSelectedLineNote()

@@ -204,8 +204,8 @@ namespace ZallaNia.UI
             _menuItemCategory.DataSource = categories.ToList();
             _menuItemCategory.DisplayMember = a.r.벥();
             _menuItemCategory.ValueMember = a.r.벎();
-            // Rebuilt on every refresh, so any checks a user had made are dropped; callers
-            // re-check on selection load.
+            // Rebuilt on every refresh, so any checks a user had made are dropped; the selected
+            // item's links are ticked again below, since the grid loaded it before this rebuild.
             _menuItemModifierGroups.Items.Clear();
             foreach (ModifierGroup item in list)
             {
@@ -216,6 +216,7 @@ namespace ZallaNia.UI
             _modifierGroup.DataSource = list.ToList();
             _modifierGroup.DisplayMember = a.r.벥();
             _modifierGroup.ValueMember = a.r.볗();
+            LoadSelectedMenuItem();
         }
 
         private void LoadSelectedCategory()

@@ -132,6 +132,8 @@ public sealed class ModifierSelectionForm : Form
             Multiline = true,
         };
         notesPanel.Controls.Add(_noteTextBox);
+        // Brought to the front so it docks after the top label and fills the space below it.
+        _noteTextBox.BringToFront();
 
         var actionsPanel = new FlowLayoutPanel
         {

@@ -25,8 +25,8 @@ public sealed class PaymentForm : Form
     {
         Text = "Take Payment";
         StartPosition = FormStartPosition.CenterParent;
-        Size = new Size(440, 410);
-        MinimumSize = new Size(440, 410);
+        Size = new Size(440, 460);
+        MinimumSize = new Size(440, 460);
         Font = UiStyle.BodyFont;
 
         var layout = new TableLayoutPanel

@@ -29,8 +29,8 @@ public sealed class SettingsForm : Form
 
         Text = "Settings";
         StartPosition = FormStartPosition.CenterParent;
-        Size = new Size(480, 520);
-        MinimumSize = new Size(480, 520);
+        Size = new Size(480, 420);
+        MinimumSize = new Size(480, 420);
         Font = UiStyle.BodyFont;
 
         var layout = new TableLayoutPanel
