@@ -27,7 +27,7 @@ namespace ZallaNia.UI
             layout.RowStyles.Add(new RowStyle(SizeType.Percent, 100)); layout.RowStyles.Add(new RowStyle(SizeType.Absolute, 60));
             _statusLabel = new Label { Dock = DockStyle.Fill, Font = UiStyle.HeaderFont };
             _machineCodeTextBox = new TextBox { ReadOnly = true, Dock = DockStyle.Fill };
-            _customerNameTextBox = new TextBox { Dock = DockStyle.Fill };
+            _customerNameTextBox = new TextBox { Dock = DockStyle.Top };
             _licenseKeyTextBox = new TextBox { Multiline = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Vertical };
             // Each label is added after its text box so it docks to the top edge first and the
             // filled box takes the space left below it.
