@@ -15,9 +15,6 @@ namespace ZallaNia.Tests
 {
     public class BackOfficeTests
     {
-        private static IEnumerable<Control> All(Control root) =>
-            root.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-
         [Fact]
         public void Reports_show_the_figures_of_the_days_paid_orders_under_each_listed_report()
         {
@@ -32,7 +29,7 @@ namespace ZallaNia.Tests
             var today = DateTime.UtcNow.Date;
 
             using var form = new ReportsForm(reports);
-            var captions = All(form).OfType<ComboBox>().Single().Items.Cast<string>().ToList();
+            var captions = TestApp.All(form).OfType<ComboBox>().Single().Items.Cast<string>().ToList();
             var data = captions.Select(x => reports.GetReportData(x, today)).ToList();
 
             var daily = ((DailySalesSummaryRow[])data[0]).Single();
@@ -86,11 +83,11 @@ namespace ZallaNia.Tests
             var catalog = app.Context.CatalogService;
             using var form = new ManagementForm(catalog);
             form.Show();
-            var tabs = All(form).OfType<TabControl>().Single();
+            var tabs = TestApp.All(form).OfType<TabControl>().Single();
             Button[] Buttons(int tab)
             {
                 tabs.SelectedIndex = tab;
-                return All(tabs.TabPages[tab]).OfType<Button>().Where(x => x.Parent is FlowLayoutPanel).ToArray();
+                return TestApp.All(tabs.TabPages[tab]).OfType<Button>().Where(x => x.Parent is FlowLayoutPanel).ToArray();
             }
 
             // A save on another tab refreshes every list; the menu item shown (Nachos) saved
@@ -103,9 +100,9 @@ namespace ZallaNia.Tests
 
             menuButtons[1].PerformClick();
             var page = tabs.TabPages[1];
-            All(page).OfType<TextBox>().First(x => x.Parent is TableLayoutPanel).Text = "Fish Tacos";
-            All(page).OfType<NumericUpDown>().First().Value = 12.5m;
-            All(page).OfType<CheckedListBox>().Single().SetItemChecked(1, true);
+            TestApp.All(page).OfType<TextBox>().First(x => x.Parent is TableLayoutPanel).Text = "Fish Tacos";
+            TestApp.All(page).OfType<NumericUpDown>().First().Value = 12.5m;
+            TestApp.All(page).OfType<CheckedListBox>().Single().SetItemChecked(1, true);
             menuButtons[0].PerformClick();
 
             var tacos = catalog.GetAllMenuItems().Single(x => x.Name == "Fish Tacos");

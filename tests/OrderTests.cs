@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 using ZallaNia.Infrastructure.Licensing;
 using ZallaNia.Models;
 using ZallaNia.Services;
+using ZallaNia.UI;
 
 namespace ZallaNia.Tests
 {
@@ -140,6 +142,27 @@ namespace ZallaNia.Tests
             stored = app.Orders.GetOrder(order.Order.OrderId);
             Assert.Equal("Cola", stored.Items.Single().Item.MenuItemName);
             Assert.Equal(3.49m, stored.Order.Total);
+        }
+
+        [Fact]
+        public void Clear_drops_the_order_from_the_screen_while_its_table_stays_taken()
+        {
+            using var app = new TestApp();
+            using var form = new MainPosForm(app.Context);
+            form.Show();
+            Button Table() => TestApp.All(form).OfType<Button>().Single(x => x.Text.StartsWith("Table 2"));
+            bool Shown(string orderNumber) => TestApp.All(form).OfType<Label>().Any(x => x.Text.Contains(orderNumber));
+            var free = Table().BackColor;
+
+            Table().PerformClick();
+            var order = app.Table(2).AggregateOrder;
+            Assert.True(Shown(order.OrderNumber));
+            Assert.NotEqual(free, Table().BackColor);
+
+            TestApp.All(form).OfType<Button>().Single(x => x.Text == "Clear").PerformClick();
+            Assert.False(Shown(order.OrderNumber));
+            Assert.NotEqual(free, Table().BackColor);
+            Assert.Equal(OrderStatus.Open, app.Orders.GetOrder(order.OrderId).Order.OrderStatus);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 using ZallaNia.Data;
 using ZallaNia.Infrastructure.Printing;
@@ -63,6 +64,12 @@ namespace ZallaNia.Tests
             settings.TaxRatePercent = percent;
             Context.SettingsService.SaveAppSettings(settings);
         }
+
+        /// <summary>
+        /// Every control inside a form, depth first.
+        /// </summary>
+        public static IEnumerable<Control> All(Control root) =>
+            root.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
         public TableStatusView Table(long tableId) => Orders.GetTableStatus().Single(x => x.Table.RestaurantTableId == tableId);
 
