@@ -77,7 +77,6 @@ public sealed class SettingsForm : Form
         })
         {
             control.Dock = DockStyle.Top;
-            control.Margin = new Padding(0, 0, 0, 10);
             fieldsPanel.Controls.Add(control);
             if (title.Length > 0)
             {
