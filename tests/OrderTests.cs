@@ -91,6 +91,12 @@ namespace ZallaNia.Tests
             Assert.Equal(24.73m, stored.Order.Subtotal);
             Assert.Equal(2.47m, stored.Order.TaxAmount);
             Assert.Equal(27.20m, stored.Order.Total);
+
+            // The dialog's note box fills the space below its title instead of lying under it.
+            using var dialog = new ModifierSelectionForm(detail);
+            dialog.Show();
+            var noteBox = TestApp.All(dialog).OfType<TextBox>().Single();
+            Assert.True(noteBox.Top >= noteBox.Parent.Controls.OfType<Label>().Single().Bottom);
         }
 
         [Fact]
@@ -163,6 +169,26 @@ namespace ZallaNia.Tests
             Assert.False(Shown(order.OrderNumber));
             Assert.NotEqual(free, Table().BackColor);
             Assert.Equal(OrderStatus.Open, app.Orders.GetOrder(order.OrderId).Order.OrderStatus);
+        }
+
+        [Fact]
+        public void Table_and_category_clicks_dispose_the_buttons_they_replace()
+        {
+            using var app = new TestApp();
+            using var form = new MainPosForm(app.Context);
+            form.Show();
+            Button Find(string text) => TestApp.All(form).OfType<Button>().First(x => x.Text.StartsWith(text));
+            var table = Find("Table 2");
+            var category = Find("Drinks");
+            var menuItem = Find("Nachos");
+
+            table.PerformClick();
+            category.PerformClick();
+            Assert.True(table.IsDisposed);
+            Assert.True(menuItem.IsDisposed);
+
+            TestApp.All(form).OfType<Button>().Single(x => x.Text == "Hold").PerformClick();
+            Assert.True(category.IsDisposed);
         }
 
         [Fact]

@@ -54,9 +54,9 @@ namespace ZallaNia.Data
                 new object[] { 2, "Chicken Burger", 11.99m, 10, "Grilled chicken, lettuce, hand-cut fries style topping." },
                 new object[] { 2, "Veggie Burger", 13.49m, 20, "Plant patty with roasted vegetables." },
                 new object[] { 3, "Iced Tea", 10.99m, 10, "Cold brewed tea with lemon." },
-                new object[] { 4, "Lemonade", 1.99m, 10, "Fresh lemonade." },
-                new object[] { 4, "Cola", 3.49m, 20, "Chilled soft drink." },
-                new object[] { 5, "Churros", 4.25m, 10, "Warm cinnamon sugar churros." }
+                new object[] { 3, "Lemonade", 1.99m, 10, "Fresh lemonade." },
+                new object[] { 3, "Cola", 3.49m, 20, "Chilled soft drink." },
+                new object[] { 4, "Churros", 4.25m, 10, "Warm cinnamon sugar churros." }
             })
             {
                 Execute(connection, "INSERT INTO MenuItem (CategoryId, Name, BasePrice, DisplayOrder, Description) VALUES ($categoryId, $name, $basePrice, $displayOrder, $description)",

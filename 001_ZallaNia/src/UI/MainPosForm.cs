@@ -403,8 +403,8 @@ namespace ZallaNia.UI
         private void RefreshTablesPanel()
         {
             // Buttons are rebuilt from scratch every time, so old click handlers go away with the
-            // old buttons.
-            _tablePanel.Controls.Clear();
+            // old buttons, which are disposed.
+            ClearAndDispose(_tablePanel);
             foreach (var table in _context.OrderService.GetTableStatus())
             {
                 var button = UiStyle.CreateSecondaryButton(table.Table.Name);
@@ -438,7 +438,7 @@ namespace ZallaNia.UI
             // RefreshMenuItems then shows nothing.
             _selectedCategoryId = categories.Count == 0 ? 0 : categories[0].CategoryId;
 
-            _categoryPanel.Controls.Clear();
+            ClearAndDispose(_categoryPanel);
             foreach (var category in categories)
             {
                 var button = UiStyle.CreateSecondaryButton(category.Name);
@@ -458,7 +458,7 @@ namespace ZallaNia.UI
 
         private void RefreshMenuItems()
         {
-            _menuPanel.Controls.Clear();
+            ClearAndDispose(_menuPanel);
             if (_selectedCategoryId <= 0)
                 return;
 
@@ -477,6 +477,17 @@ namespace ZallaNia.UI
                 button.Click += (_, _) => AddMenuItemToCurrentOrder(item.MenuItemId);
                 _menuPanel.Controls.Add(button);
             }
+        }
+
+        /// <summary>
+        /// Removing a control from its panel does not release its window handle, so the rebuilt
+        /// buttons are disposed as well.
+        /// </summary>
+        private static void ClearAndDispose(Control panel)
+        {
+            var oldControls = panel.Controls.Cast<Control>().ToList();
+            panel.Controls.Clear();
+            oldControls.ForEach(x => x.Dispose());
         }
 
         private void StartOrResumeTableOrder(long tableId)
