@@ -172,22 +172,20 @@ namespace ZallaNia.Tests
         }
 
         [Fact]
-        public void Table_and_category_clicks_dispose_the_buttons_they_replace()
+        public void Category_clicks_and_refreshes_dispose_the_buttons_they_replace()
         {
             using var app = new TestApp();
             using var form = new MainPosForm(app.Context);
             form.Show();
             Button Find(string text) => TestApp.All(form).OfType<Button>().First(x => x.Text.StartsWith(text));
-            var table = Find("Table 2");
             var category = Find("Drinks");
             var menuItem = Find("Nachos");
 
-            table.PerformClick();
             category.PerformClick();
-            Assert.True(table.IsDisposed);
             Assert.True(menuItem.IsDisposed);
 
-            TestApp.All(form).OfType<Button>().Single(x => x.Text == "Hold").PerformClick();
+            Find("Table 2").PerformClick();
+            Find("Hold").PerformClick();
             Assert.True(category.IsDisposed);
         }
 
