@@ -190,15 +190,14 @@ namespace ZallaNia.UI
         {
             List<Category> categories = _catalogService.GetAllCategories();
             List<MenuItem> menuItems = _catalogService.GetAllMenuItems();
-            List<ModifierGroup> list = _catalogService.GetModifierGroups();
+            List<ModifierGroup> modifierGroups = _catalogService.GetModifierGroups();
             // Modifiers are gathered one service call per group, so the modifier grid holds only
             // items of groups returned by GetModifierGroups.
-            List<ModifierItem> dataSource = (from x in list.SelectMany((ModifierGroup modifierGroup) => _catalogService.GetModifierItemsByGroup(modifierGroup.ModifierGroupId))
-                                             select x).ToList();
+            List<ModifierItem> modifiers = modifierGroups.SelectMany(modifierGroup => _catalogService.GetModifierItemsByGroup(modifierGroup.ModifierGroupId)).ToList();
             _categoryGrid.DataSource = categories;
             _menuItemGrid.DataSource = menuItems;
-            _modifierGroupGrid.DataSource = list;
-            _modifierGrid.DataSource = dataSource;
+            _modifierGroupGrid.DataSource = modifierGroups;
+            _modifierGrid.DataSource = modifiers;
             // A copied list, so the combo's binding does not share a currency manager with the
             // category grid and move its selection.
             _menuItemCategory.DataSource = categories.ToList();
@@ -207,13 +206,13 @@ namespace ZallaNia.UI
             // Rebuilt on every refresh, so any checks a user had made are dropped; the selected
             // item's links are ticked again below, since the grid loaded it before this rebuild.
             _menuItemModifierGroups.Items.Clear();
-            foreach (ModifierGroup item in list)
+            foreach (ModifierGroup modifierGroup in modifierGroups)
             {
-                _menuItemModifierGroups.Items.Add(item, isChecked: false);
+                _menuItemModifierGroups.Items.Add(modifierGroup, isChecked: false);
             }
             _menuItemModifierGroups.DisplayMember = a.r.벥();
             // Copied for the same reason as the category combo above.
-            _modifierGroup.DataSource = list.ToList();
+            _modifierGroup.DataSource = modifierGroups.ToList();
             _modifierGroup.DisplayMember = a.r.벥();
             _modifierGroup.ValueMember = a.r.볗();
             LoadSelectedMenuItem();
@@ -252,12 +251,12 @@ namespace ZallaNia.UI
             _menuItemDescription.Text = item.Description ?? string.Empty;
             // One service call per selection change to fetch the linked groups; ticks are matched
             // by id, not by object identity.
-            HashSet<long> hashSet = (from detail in _catalogService.GetMenuItemDetail(item.MenuItemId).ModifierGroups
-                                     select detail.Group.ModifierGroupId).ToHashSet();
+            HashSet<long> linkedGroupIds = _catalogService.GetMenuItemDetail(item.MenuItemId).ModifierGroups
+                .Select(detail => detail.Group.ModifierGroupId).ToHashSet();
             for (int i = 0; i < _menuItemModifierGroups.Items.Count; i++)
             {
                 ModifierGroup modifierGroup = (ModifierGroup)_menuItemModifierGroups.Items[i];
-                _menuItemModifierGroups.SetItemChecked(i, hashSet.Contains(modifierGroup.ModifierGroupId));
+                _menuItemModifierGroups.SetItemChecked(i, linkedGroupIds.Contains(modifierGroup.ModifierGroupId));
             }
         }
 
@@ -324,11 +323,11 @@ namespace ZallaNia.UI
             // modifier group checks that CheckedItems is read from below.
             if (menuItem.MenuItemId <= 0)
             {
-                menuItem = _catalogService.GetAllMenuItems().OrderByDescending((MenuItem x) => x.MenuItemId).First();
+                menuItem = _catalogService.GetAllMenuItems().OrderByDescending(x => x.MenuItemId).First();
             }
             // The links are written after the item itself, because a new item has no id until it
             // has been saved.
-            _catalogService.SaveMenuItemModifierLinks(menuItem.MenuItemId, _menuItemModifierGroups.CheckedItems.Cast<ModifierGroup>().Select((ModifierGroup x) => x.ModifierGroupId));
+            _catalogService.SaveMenuItemModifierLinks(menuItem.MenuItemId, _menuItemModifierGroups.CheckedItems.Cast<ModifierGroup>().Select(x => x.ModifierGroupId));
             RefreshData();
             // Resets the editor so a second save creates a new item instead of overwriting this
             // one.
@@ -456,25 +455,23 @@ namespace ZallaNia.UI
                 RowCount = rows.Length * 2,
                 AutoScroll = true
             };
-            (string, Control)[] array = rows;
-            for (int i = 0; i < array.Length; i++)
+            foreach (var row in rows)
             {
-                (string, Control) tuple = array[i];
-                if (!string.IsNullOrWhiteSpace(tuple.Item1))
+                if (!string.IsNullOrWhiteSpace(row.Title))
                 {
                     tableLayoutPanel.Controls.Add(new Label
                     {
-                        Text = tuple.Item1,
+                        Text = row.Title,
                         Height = 24,
                         Dock = DockStyle.Top,
                         Font = UiStyle.HeaderFont
                     });
                 }
-                tuple.Item2.Dock = DockStyle.Top;
+                row.Control.Dock = DockStyle.Top;
                 // Multiline text boxes get 80 pixels, others keep their own height, or 32 if that
                 // is not positive.
-                tuple.Item2.Height = ((tuple.Item2 is TextBox textBox && textBox.Multiline) ? 80 : ((tuple.Item2.Height > 0) ? tuple.Item2.Height : 32));
-                tableLayoutPanel.Controls.Add(tuple.Item2);
+                row.Control.Height = (row.Control is TextBox textBox && textBox.Multiline) ? 80 : (row.Control.Height > 0 ? row.Control.Height : 32);
+                tableLayoutPanel.Controls.Add(row.Control);
             }
             panel.Controls.Add(tableLayoutPanel);
             return panel;
@@ -486,12 +483,12 @@ namespace ZallaNia.UI
             {
                 Dock = DockStyle.Top
             };
-            System.Windows.Forms.Button button = UiStyle.CreatePrimaryButton(a.r.벾());
-            button.Click += onSave;
-            System.Windows.Forms.Button button2 = UiStyle.CreateSecondaryButton(a.r.벇());
-            button2.Click += onNew;
-            flowLayoutPanel.Controls.Add(button);
-            flowLayoutPanel.Controls.Add(button2);
+            Button saveButton = UiStyle.CreatePrimaryButton(a.r.벾());
+            saveButton.Click += onSave;
+            Button newButton = UiStyle.CreateSecondaryButton(a.r.벇());
+            newButton.Click += onNew;
+            flowLayoutPanel.Controls.Add(saveButton);
+            flowLayoutPanel.Controls.Add(newButton);
             return flowLayoutPanel;
         }
     }
