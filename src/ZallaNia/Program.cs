@@ -1,4 +1,7 @@
 using System;
+using System.Windows.Forms;
+using ZallaNia.Services;
+using ZallaNia.UI;
 
 namespace ZallaNia
 {
@@ -9,15 +12,14 @@ namespace ZallaNia
         {
             // Visual styles and text rendering must be set before any form is created, or these
             // calls have no effect.
-            System.Windows.Forms.Application.EnableVisualStyles();
-            System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
 
-            // The container is built before the main form, because the form receives it through
-            // its constructor.
-            var builder = new ZallaNia.Services.ApplicationBootstrapper();
-            var container = builder.Build();
+            // The context is built before the main form, because the form receives it through its
+            // constructor.
+            var context = new ApplicationBootstrapper().Build();
 
-            System.Windows.Forms.Application.Run(new ZallaNia.UI.MainPosForm(container));
+            Application.Run(new MainPosForm(context));
         }
     }
 }

@@ -29,7 +29,7 @@ namespace ZallaNia.UI
                     Left = 16,
                     Top = 46,
                     Width = 410,
-                    Text = (defaultValue ?? string.Empty)
+                    Text = defaultValue ?? string.Empty
                 };
                 Button okButton = UiStyle.CreatePrimaryButton(a.r.볇());
                 okButton.Left = 220;
@@ -45,21 +45,16 @@ namespace ZallaNia.UI
                 form.Controls.Add(cancelButton);
                 form.AcceptButton = okButton;
                 form.CancelButton = cancelButton;
-                string result;
                 // Any result other than OK, including closing the window, returns the default, so
                 // a caller cannot tell cancel from an unchanged accept.
                 if (form.ShowDialog() != DialogResult.OK)
                 {
                     // Null default becomes empty, so this method never returns null.
-                    result = (defaultValue ?? string.Empty);
+                    return defaultValue ?? string.Empty;
                 }
-                else
-                {
-                    // Accepted input is trimmed; the default on the cancel path is returned
-                    // untrimmed.
-                    result = textBox.Text.Trim();
-                }
-                return result;
+
+                // Accepted input is trimmed; the default on the cancel path is returned untrimmed.
+                return textBox.Text.Trim();
             }
         }
     }
