@@ -21,7 +21,7 @@ namespace ZallaNia.Tests
             Assert.Equal(new[] { "Nachos", "Spring Rolls" }, catalog.GetActiveMenuItems(catalog.GetActiveCategories()[0].CategoryId).Select(x => x.Name));
             var tables = app.Orders.GetTableStatus();
             Assert.Equal(8, tables.Count);
-            Assert.All(tables, x => Assert.Null(x.AggregateOrder));
+            Assert.All(tables, x => Assert.Null(x.ActiveOrder));
             Assert.Empty(app.Orders.GetHeldOrders());
             var state = app.Context.LicensingService.GetRuntimeState();
             Assert.False(state.IsLicensed);
@@ -47,8 +47,8 @@ namespace ZallaNia.Tests
             var resumed = app.Orders.StartOrResumeTableOrder(3);
             Assert.Equal(order.Order.OrderId, resumed.Order.OrderId);
             Assert.Single(resumed.Items);
-            Assert.Equal(4.25m, app.Table(3).AggregateOrder.Total);
-            Assert.Null(app.Table(4).AggregateOrder);
+            Assert.Equal(4.25m, app.Table(3).ActiveOrder.Total);
+            Assert.Null(app.Table(4).ActiveOrder);
         }
 
         [Fact]
@@ -161,7 +161,7 @@ namespace ZallaNia.Tests
             var free = Table().BackColor;
 
             Table().PerformClick();
-            var order = app.Table(2).AggregateOrder;
+            var order = app.Table(2).ActiveOrder;
             Assert.True(Shown(order.OrderNumber));
             Assert.NotEqual(free, Table().BackColor);
 
@@ -200,12 +200,12 @@ namespace ZallaNia.Tests
             var held = Assert.Single(app.Orders.GetHeldOrders());
             Assert.Equal(order.Order.OrderId, held.OrderId);
             Assert.Equal(9.99m, held.Total);
-            Assert.Equal(OrderStatus.Held, app.Table(2).AggregateOrder.OrderStatus);
+            Assert.Equal(OrderStatus.Held, app.Table(2).ActiveOrder.OrderStatus);
 
             var reopened = app.Orders.GetOrder(held.OrderId);
             app.Orders.ReopenOrder(reopened);
             Assert.Empty(app.Orders.GetHeldOrders());
-            Assert.Equal(OrderStatus.Open, app.Table(2).AggregateOrder.OrderStatus);
+            Assert.Equal(OrderStatus.Open, app.Table(2).ActiveOrder.OrderStatus);
             Assert.Equal(order.Order.OrderId, app.Orders.StartOrResumeTableOrder(2).Order.OrderId);
         }
     }

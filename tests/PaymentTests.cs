@@ -26,7 +26,7 @@ namespace ZallaNia.Tests
             var payment = Assert.Single(stored.Payments);
             Assert.Equal(11.99m, payment.Amount);
             Assert.Equal(PaymentType.Cash, payment.PaymentType);
-            Assert.Null(app.Table(1).AggregateOrder);
+            Assert.Null(app.Table(1).ActiveOrder);
             Assert.Equal(before - 1, app.Context.LicensingService.GetRuntimeState().TrialStatus.RemainingOrdersToday);
             Assert.Empty(app.Printed);
         }

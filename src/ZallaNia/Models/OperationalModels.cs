@@ -39,21 +39,21 @@ namespace ZallaNia.Models
     }
 
     /// <summary>
-    /// List entry for a table; AggregateOrder stays null when no order is attached to the table.
+    /// List entry for a table; ActiveOrder stays null when no order is attached to the table.
     /// </summary>
     public sealed class TableStatusView
     {
         public RestaurantTable Table { get; set; }
-        public Order? AggregateOrder { get; set; }
+        public Order? ActiveOrder { get; set; }
         /// <summary>
         /// Without an order it shows name and capacity; with one it shows status and total instead,
         /// e.g. "T4 - Open - $23.50".
         /// </summary>
         public override string ToString()
         {
-            return AggregateOrder is null
+            return ActiveOrder is null
                 ? $"{Table.Name} ({Table.Capacity})"
-                : $"{Table.Name} - {AggregateOrder.OrderStatus} - ${AggregateOrder.Total:0.00}";
+                : $"{Table.Name} - {ActiveOrder.OrderStatus} - ${ActiveOrder.Total:0.00}";
         }
     }
 

@@ -20,7 +20,7 @@ public sealed class OrderService
     }
 
     /// <summary>
-    /// Tables with no active dine-in order get a null AggregateOrder; result is sorted by
+    /// Tables with no active dine-in order get a null ActiveOrder; result is sorted by
     /// DisplayOrder, ties broken by table id.
     /// </summary>
     public List<TableStatusView> GetTableStatus()
@@ -36,7 +36,7 @@ public sealed class OrderService
         return tables.Select(table => new TableStatusView
         {
             Table = table,
-            AggregateOrder = activeOrders.TryGetValue(table.RestaurantTableId, out var order) ? order : null
+            ActiveOrder = activeOrders.TryGetValue(table.RestaurantTableId, out var order) ? order : null
         }).OrderBy(x => x.Table.DisplayOrder).ThenBy(x => x.Table.RestaurantTableId).ToList();
     }
 

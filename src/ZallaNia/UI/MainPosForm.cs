@@ -412,10 +412,10 @@ namespace ZallaNia.UI
                 button.Height = 80;
                 // Occupied tables are tinted green and show their order total; free tables stay
                 // white.
-                button.BackColor = table.AggregateOrder is null ? Color.White : Color.FromArgb(224, 242, 224);
-                button.Text = table.AggregateOrder is null
+                button.BackColor = table.ActiveOrder is null ? Color.White : Color.FromArgb(224, 242, 224);
+                button.Text = table.ActiveOrder is null
                     ? string.Format(Strings.TableButtonFreeFormat, table.Table.Name)
-                    : string.Format(Strings.TableButtonOccupiedFormat, table.Table.Name, table.AggregateOrder.Total);
+                    : string.Format(Strings.TableButtonOccupiedFormat, table.Table.Name, table.ActiveOrder.Total);
                 // Only the table id is captured, so clicking asks the service for the table's
                 // current order rather than using the snapshot shown on the button.
                 button.Click += (_, _) => StartOrResumeTableOrder(table.Table.RestaurantTableId);
