@@ -303,7 +303,7 @@ ORDER BY DisplayOrder, Name";
         /// Replaces the full set of modifier groups for an item. Passing an empty sequence removes
         /// every link.
         /// </summary>
-        public void SaveMenuItemModifierLinks(long menuItemId, System.Collections.Generic.IEnumerable<long> modifierGroupIds)
+        public void SaveMenuItemModifierLinks(long menuItemId, IEnumerable<long> modifierGroupIds)
         {
             using var connection = _connectionFactory.CreateOpenConnection();
             // The delete and the inserts share one transaction, so a failure part way leaves the

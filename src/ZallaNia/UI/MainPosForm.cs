@@ -279,7 +279,7 @@ namespace ZallaNia.UI
                 Dock = DockStyle.Fill,
                 Font = new Font(Strings.FontFamily, 14f, FontStyle.Bold),
                 ForeColor = UiStyle.PrimaryBlue,
-                TextAlign = System.Drawing.ContentAlignment.MiddleLeft
+                TextAlign = ContentAlignment.MiddleLeft
             };
 
             var categoryPanel = UiStyle.CreatePanel();
@@ -347,9 +347,9 @@ namespace ZallaNia.UI
             totals.Controls.Add(new Label { Text = Strings.Subtotal, Dock = DockStyle.Fill }, 0, 0);
             totals.Controls.Add(new Label { Text = Strings.Tax, Dock = DockStyle.Fill }, 0, 1);
             totals.Controls.Add(new Label { Text = Strings.LineTotal, Dock = DockStyle.Fill, Font = UiStyle.HeaderFont }, 0, 2);
-            _subtotalValue = new Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleRight };
-            _taxValue = new Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleRight };
-            _totalValue = new Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleRight, Font = UiStyle.HeaderFont };
+            _subtotalValue = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleRight };
+            _taxValue = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleRight };
+            _totalValue = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleRight, Font = UiStyle.HeaderFont };
             totals.Controls.Add(_subtotalValue, 1, 0);
             totals.Controls.Add(_taxValue, 1, 1);
             totals.Controls.Add(_totalValue, 1, 2);

@@ -46,7 +46,7 @@ public sealed class PaymentForm : Form
         totalPanel.Controls.Add(new Label
         {
             Dock = DockStyle.Fill,
-            Font = new Font("Segoe UI", 18, FontStyle.Bold),
+            Font = new Font(Strings.FontFamily, 18, FontStyle.Bold),
             Text = $"Amount Due {order.Order.Total:C2}",
             TextAlign = ContentAlignment.MiddleCenter,
         });
